@@ -1,0 +1,217 @@
+using System;
+using System.Runtime.CompilerServices;
+using System.Runtime.InteropServices;
+
+namespace MSRPPaintCaller
+{
+	[ClassInterface(ClassInterfaceType.None)]
+	[TypeLibType(TypeLibTypeFlags.FHidden)]
+	public sealed class __MsPaintCallerCtrl_SinkHelper : __MsPaintCallerCtrl
+	{
+		public __MsPaintCallerCtrl_PaintUpdatedEventHandler m_PaintUpdatedDelegate;
+
+		public __MsPaintCallerCtrl_PaintClosedEventHandler m_PaintClosedDelegate;
+
+		public int m_dwCookie;
+
+		public void PaintUpdated(ref stdole.StdPicture NewPicture)
+		{
+			if (m_PaintUpdatedDelegate != null)
+			{
+				m_PaintUpdatedDelegate(ref NewPicture);
+			}
+		}
+
+		public void PaintClosed()
+		{
+			if (m_PaintClosedDelegate != null)
+			{
+				m_PaintClosedDelegate();
+			}
+		}
+
+		internal __MsPaintCallerCtrl_SinkHelper()
+		{
+			m_dwCookie = 0;
+			m_PaintUpdatedDelegate = null;
+			m_PaintClosedDelegate = null;
+		}
+	}
+
+	internal sealed partial class __MsPaintCallerCtrl_EventProvider : __MsPaintCallerCtrl_Event, IDisposable
+	{
+		private System.Runtime.InteropServices.ComTypes.IConnectionPointContainer m_ConnectionPointContainer;
+
+		private System.Collections.ArrayList m_aEventSinkHelpers;
+
+		private System.Runtime.InteropServices.ComTypes.IConnectionPoint m_ConnectionPoint;
+
+		private void Init()
+		{
+			System.Runtime.InteropServices.ComTypes.IConnectionPoint pCP = null;
+			Guid riid = new Guid(new byte[] { 224, 168, 109, 6, 39, 106, 1, 66, 146, 30, 207, 60, 140, 27, 193, 10 });
+			m_ConnectionPointContainer.FindConnectionPoint(ref riid, out pCP);
+			m_ConnectionPoint = (System.Runtime.InteropServices.ComTypes.IConnectionPoint)pCP;
+			m_aEventSinkHelpers = new System.Collections.ArrayList();
+		}
+
+		public void add_PaintUpdated(__MsPaintCallerCtrl_PaintUpdatedEventHandler mDelegate)
+		{
+			lock (this)
+			{
+				if (m_ConnectionPoint == null)
+				{
+					Init();
+				}
+				__MsPaintCallerCtrl_SinkHelper __MsPaintCallerCtrl_SinkHelper = new __MsPaintCallerCtrl_SinkHelper();
+				int pdwCookie = 0;
+				m_ConnectionPoint.Advise(__MsPaintCallerCtrl_SinkHelper, out pdwCookie);
+				__MsPaintCallerCtrl_SinkHelper.m_dwCookie = pdwCookie;
+				__MsPaintCallerCtrl_SinkHelper.m_PaintUpdatedDelegate = mDelegate;
+				m_aEventSinkHelpers.Add(__MsPaintCallerCtrl_SinkHelper);
+			}
+		}
+
+		public void remove_PaintUpdated(__MsPaintCallerCtrl_PaintUpdatedEventHandler mDelegate)
+		{
+			lock (this)
+			{
+				if (m_aEventSinkHelpers == null)
+				{
+					return;
+				}
+				int count = m_aEventSinkHelpers.Count;
+				for (int i = 0; i < count; i++)
+				{
+					__MsPaintCallerCtrl_SinkHelper __MsPaintCallerCtrl_SinkHelper = (__MsPaintCallerCtrl_SinkHelper)m_aEventSinkHelpers[i];
+					if (__MsPaintCallerCtrl_SinkHelper.m_PaintUpdatedDelegate != null && __MsPaintCallerCtrl_SinkHelper.m_PaintUpdatedDelegate.Equals(mDelegate))
+					{
+						m_aEventSinkHelpers.RemoveAt(i);
+						m_ConnectionPoint.Unadvise(__MsPaintCallerCtrl_SinkHelper.m_dwCookie);
+						if (count <= 1)
+						{
+							Marshal.ReleaseComObject(m_ConnectionPoint);
+							m_ConnectionPoint = null;
+							m_aEventSinkHelpers = null;
+						}
+						break;
+					}
+				}
+			}
+		}
+
+		public void add_PaintClosed(__MsPaintCallerCtrl_PaintClosedEventHandler mDelegate)
+		{
+			lock (this)
+			{
+				if (m_ConnectionPoint == null)
+				{
+					Init();
+				}
+				__MsPaintCallerCtrl_SinkHelper __MsPaintCallerCtrl_SinkHelper = new __MsPaintCallerCtrl_SinkHelper();
+				int pdwCookie = 0;
+				m_ConnectionPoint.Advise(__MsPaintCallerCtrl_SinkHelper, out pdwCookie);
+				__MsPaintCallerCtrl_SinkHelper.m_dwCookie = pdwCookie;
+				__MsPaintCallerCtrl_SinkHelper.m_PaintClosedDelegate = mDelegate;
+				m_aEventSinkHelpers.Add(__MsPaintCallerCtrl_SinkHelper);
+			}
+		}
+
+		public void remove_PaintClosed(__MsPaintCallerCtrl_PaintClosedEventHandler mDelegate)
+		{
+			lock (this)
+			{
+				if (m_aEventSinkHelpers == null)
+				{
+					return;
+				}
+				int count = m_aEventSinkHelpers.Count;
+				for (int i = 0; i < count; i++)
+				{
+					__MsPaintCallerCtrl_SinkHelper __MsPaintCallerCtrl_SinkHelper = (__MsPaintCallerCtrl_SinkHelper)m_aEventSinkHelpers[i];
+					if (__MsPaintCallerCtrl_SinkHelper.m_PaintClosedDelegate != null && __MsPaintCallerCtrl_SinkHelper.m_PaintClosedDelegate.Equals(mDelegate))
+					{
+						m_aEventSinkHelpers.RemoveAt(i);
+						m_ConnectionPoint.Unadvise(__MsPaintCallerCtrl_SinkHelper.m_dwCookie);
+						if (count <= 1)
+						{
+							Marshal.ReleaseComObject(m_ConnectionPoint);
+							m_ConnectionPoint = null;
+							m_aEventSinkHelpers = null;
+						}
+						break;
+					}
+				}
+			}
+		}
+
+		public __MsPaintCallerCtrl_EventProvider(object pContainer)
+		{
+			m_ConnectionPointContainer = (System.Runtime.InteropServices.ComTypes.IConnectionPointContainer)pContainer;
+		}
+
+		public void Dispose()
+		{
+			Finalize();
+			GC.SuppressFinalize(this);
+		}
+	}
+
+	[TypeLibType(TypeLibTypeFlags.FControl)]
+	[Guid("5CD494E4-E459-4413-BBF0-D8236F2CD706")]
+	[ComSourceInterfaces(typeof(__MsPaintCallerCtrl))]
+	[ClassInterface(ClassInterfaceType.None)]
+	[ComImport]
+	public class MsPaintCallerCtrlClass : _MsPaintCallerCtrl, MsPaintCallerCtrl, __MsPaintCallerCtrl_Event
+	{
+		[DispId(1610809355)]
+		[MethodImpl(MethodImplOptions.InternalCall)]
+		public virtual extern void SetInitialPictureFilePath([Out][In][MarshalAs(UnmanagedType.BStr)] ref string strFilePath);
+
+		[DispId(1610809356)]
+		[MethodImpl(MethodImplOptions.InternalCall)]
+		public virtual extern void DoEdit();
+
+		[DispId(1610809357)]
+		[MethodImpl(MethodImplOptions.InternalCall)]
+		public virtual extern void DoSavePicture();
+	}
+
+	[Guid("A1869428-5266-4DC3-98B9-6472D5B0F827")]
+	[TypeLibType(TypeLibTypeFlags.FHidden | TypeLibTypeFlags.FDual | TypeLibTypeFlags.FNonExtensible | TypeLibTypeFlags.FDispatchable)]
+	[ComImport]
+	public interface _MsPaintCallerCtrl
+	{
+		[DispId(1610809355)]
+		[MethodImpl(MethodImplOptions.InternalCall)]
+		void SetInitialPictureFilePath([Out][In][MarshalAs(UnmanagedType.BStr)] ref string strFilePath);
+
+		[DispId(1610809356)]
+		[MethodImpl(MethodImplOptions.InternalCall)]
+		void DoEdit();
+
+		[DispId(1610809357)]
+		[MethodImpl(MethodImplOptions.InternalCall)]
+		void DoSavePicture();
+	}
+
+	[Guid("066DA8E0-6A27-4201-921E-CF3C8C1BC10A")]
+	[TypeLibType(TypeLibTypeFlags.FHidden | TypeLibTypeFlags.FNonExtensible | TypeLibTypeFlags.FDispatchable)]
+	[ComImport]
+	[InterfaceType(ComInterfaceType.InterfaceIsIDispatch)]
+	public interface __MsPaintCallerCtrl
+	{
+		[DispId(1)]
+		[MethodImpl(MethodImplOptions.PreserveSig | MethodImplOptions.InternalCall)]
+		void PaintUpdated([Out][In][MarshalAs(UnmanagedType.Interface)] ref stdole.StdPicture NewPicture);
+
+		[DispId(2)]
+		[MethodImpl(MethodImplOptions.PreserveSig | MethodImplOptions.InternalCall)]
+		void PaintClosed();
+	}
+
+	[ComVisible(false)]
+	public delegate void __MsPaintCallerCtrl_PaintUpdatedEventHandler([Out][In][MarshalAs(UnmanagedType.Interface)] ref stdole.StdPicture NewPicture);
+	[ComVisible(false)]
+	public delegate void __MsPaintCallerCtrl_PaintClosedEventHandler();
+}
