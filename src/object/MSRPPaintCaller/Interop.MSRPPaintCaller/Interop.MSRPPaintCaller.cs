@@ -175,6 +175,10 @@ namespace MSRPPaintCaller
 		[DispId(1610809357)]
 		[MethodImpl(MethodImplOptions.InternalCall)]
 		public virtual extern void DoSavePicture();
+
+		public virtual extern event __MsPaintCallerCtrl_PaintUpdatedEventHandler PaintUpdated;
+
+		public virtual extern event __MsPaintCallerCtrl_PaintClosedEventHandler PaintClosed;
 	}
 
 	[Guid("A1869428-5266-4DC3-98B9-6472D5B0F827")]
@@ -208,6 +212,23 @@ namespace MSRPPaintCaller
 		[DispId(2)]
 		[MethodImpl(MethodImplOptions.PreserveSig | MethodImplOptions.InternalCall)]
 		void PaintClosed();
+	}
+
+	[ComEventInterface(typeof(__MsPaintCallerCtrl), typeof(__MsPaintCallerCtrl_EventProvider))]
+	[TypeLibType(TypeLibTypeFlags.FHidden)]
+	[ComVisible(false)]
+	public interface __MsPaintCallerCtrl_Event
+	{
+		event __MsPaintCallerCtrl_PaintUpdatedEventHandler PaintUpdated;
+
+		event __MsPaintCallerCtrl_PaintClosedEventHandler PaintClosed;
+	}
+
+	[Guid("A1869428-5266-4DC3-98B9-6472D5B0F827")]
+	[CoClass(typeof(MsPaintCallerCtrlClass))]
+	[ComImport]
+	public interface MsPaintCallerCtrl : _MsPaintCallerCtrl, __MsPaintCallerCtrl_Event
+	{
 	}
 
 	[ComVisible(false)]
