@@ -48,10 +48,8 @@ namespace MSRPPaintCaller
 
 		private void Init()
 		{
-			System.Runtime.InteropServices.ComTypes.IConnectionPoint pCP = null;
-			Guid riid = new Guid(new byte[] { 224, 168, 109, 6, 39, 106, 1, 66, 146, 30, 207, 60, 140, 27, 193, 10 });
-			m_ConnectionPointContainer.FindConnectionPoint(ref riid, out pCP);
-			m_ConnectionPoint = (System.Runtime.InteropServices.ComTypes.IConnectionPoint)pCP;
+			Guid riid = typeof(__MsPaintCallerCtrl).GUID;
+			m_ConnectionPointContainer.FindConnectionPoint(ref riid, out m_ConnectionPoint);
 			m_aEventSinkHelpers = new System.Collections.ArrayList();
 		}
 
