@@ -61,12 +61,12 @@ namespace MSRPPaintCaller
 				{
 					Init();
 				}
-				__MsPaintCallerCtrl_SinkHelper __MsPaintCallerCtrl_SinkHelper = new __MsPaintCallerCtrl_SinkHelper();
+				__MsPaintCallerCtrl_SinkHelper sinkHelper = new __MsPaintCallerCtrl_SinkHelper();
 				int pdwCookie = 0;
-				m_ConnectionPoint.Advise(__MsPaintCallerCtrl_SinkHelper, out pdwCookie);
-				__MsPaintCallerCtrl_SinkHelper.m_dwCookie = pdwCookie;
-				__MsPaintCallerCtrl_SinkHelper.m_PaintUpdatedDelegate = mDelegate;
-				m_aEventSinkHelpers.Add(__MsPaintCallerCtrl_SinkHelper);
+				m_ConnectionPoint.Advise(sinkHelper, out pdwCookie);
+				sinkHelper.m_dwCookie = pdwCookie;
+				sinkHelper.m_PaintUpdatedDelegate = mDelegate;
+				m_aEventSinkHelpers.Add(sinkHelper);
 			}
 		}
 
@@ -81,11 +81,11 @@ namespace MSRPPaintCaller
 				int count = m_aEventSinkHelpers.Count;
 				for (int i = 0; i < count; i++)
 				{
-					__MsPaintCallerCtrl_SinkHelper __MsPaintCallerCtrl_SinkHelper = (__MsPaintCallerCtrl_SinkHelper)m_aEventSinkHelpers[i];
-					if (__MsPaintCallerCtrl_SinkHelper.m_PaintUpdatedDelegate != null && __MsPaintCallerCtrl_SinkHelper.m_PaintUpdatedDelegate.Equals(mDelegate))
+					__MsPaintCallerCtrl_SinkHelper sinkHelper = (__MsPaintCallerCtrl_SinkHelper)m_aEventSinkHelpers[i];
+					if (sinkHelper.m_PaintUpdatedDelegate != null && sinkHelper.m_PaintUpdatedDelegate.Equals(mDelegate))
 					{
 						m_aEventSinkHelpers.RemoveAt(i);
-						m_ConnectionPoint.Unadvise(__MsPaintCallerCtrl_SinkHelper.m_dwCookie);
+						m_ConnectionPoint.Unadvise(sinkHelper.m_dwCookie);
 						if (count <= 1)
 						{
 							Marshal.ReleaseComObject(m_ConnectionPoint);
@@ -106,12 +106,12 @@ namespace MSRPPaintCaller
 				{
 					Init();
 				}
-				__MsPaintCallerCtrl_SinkHelper __MsPaintCallerCtrl_SinkHelper = new __MsPaintCallerCtrl_SinkHelper();
+				__MsPaintCallerCtrl_SinkHelper sinkHelper = new __MsPaintCallerCtrl_SinkHelper();
 				int pdwCookie = 0;
-				m_ConnectionPoint.Advise(__MsPaintCallerCtrl_SinkHelper, out pdwCookie);
-				__MsPaintCallerCtrl_SinkHelper.m_dwCookie = pdwCookie;
-				__MsPaintCallerCtrl_SinkHelper.m_PaintClosedDelegate = mDelegate;
-				m_aEventSinkHelpers.Add(__MsPaintCallerCtrl_SinkHelper);
+				m_ConnectionPoint.Advise(sinkHelper, out pdwCookie);
+				sinkHelper.m_dwCookie = pdwCookie;
+				sinkHelper.m_PaintClosedDelegate = mDelegate;
+				m_aEventSinkHelpers.Add(sinkHelper);
 			}
 		}
 
@@ -126,11 +126,11 @@ namespace MSRPPaintCaller
 				int count = m_aEventSinkHelpers.Count;
 				for (int i = 0; i < count; i++)
 				{
-					__MsPaintCallerCtrl_SinkHelper __MsPaintCallerCtrl_SinkHelper = (__MsPaintCallerCtrl_SinkHelper)m_aEventSinkHelpers[i];
-					if (__MsPaintCallerCtrl_SinkHelper.m_PaintClosedDelegate != null && __MsPaintCallerCtrl_SinkHelper.m_PaintClosedDelegate.Equals(mDelegate))
+					__MsPaintCallerCtrl_SinkHelper sinkHelper = (__MsPaintCallerCtrl_SinkHelper)m_aEventSinkHelpers[i];
+					if (sinkHelper.m_PaintClosedDelegate != null && sinkHelper.m_PaintClosedDelegate.Equals(mDelegate))
 					{
 						m_aEventSinkHelpers.RemoveAt(i);
-						m_ConnectionPoint.Unadvise(__MsPaintCallerCtrl_SinkHelper.m_dwCookie);
+						m_ConnectionPoint.Unadvise(sinkHelper.m_dwCookie);
 						if (count <= 1)
 						{
 							Marshal.ReleaseComObject(m_ConnectionPoint);

@@ -30,8 +30,8 @@ namespace MSRPPaintCaller
 					int count = m_aEventSinkHelpers.Count;
 					for (int i = 0; i < count; i++)
 					{
-						__MsPaintCallerCtrl_SinkHelper __MsPaintCallerCtrl_SinkHelper = (__MsPaintCallerCtrl_SinkHelper)m_aEventSinkHelpers[i];
-						m_ConnectionPoint.Unadvise(__MsPaintCallerCtrl_SinkHelper.m_dwCookie);
+						__MsPaintCallerCtrl_SinkHelper sinkHelper = (__MsPaintCallerCtrl_SinkHelper)m_aEventSinkHelpers[i];
+						m_ConnectionPoint.Unadvise(sinkHelper.m_dwCookie);
 					}
 					Marshal.ReleaseComObject(m_ConnectionPoint);
 				}
